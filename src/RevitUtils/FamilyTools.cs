@@ -334,7 +334,7 @@ namespace RevitUtils
                             string id = p.AsElementId().IntegerValue.ToString();
                             if (id != "-1")
                             {
-                                string fcStr = RevitDoc.GetElement(new ElementId(int.Parse(id))).Name;
+                                string fcStr = fDoc.GetElement(new ElementId(int.Parse(id))).Name;
                                 str += fcStr;
                             }
                             break;
