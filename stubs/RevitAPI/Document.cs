@@ -42,7 +42,7 @@ namespace Autodesk.Revit.DB
                     throw new InvalidDataException("Can't read the line \"" + line + "\" of " + path, e);
                 }
             }
-            foreach (FamilyParameter fp in FamilyManager?.Parameters ?? new List<FamilyParameter>())
+            foreach (FamilyParameter fp in IsFamilyDocument ? FamilyManager.Parameters : new List<FamilyParameter>())
             {
                 if (fp.AssociatedName == null)
                     continue;
@@ -364,7 +364,7 @@ namespace Autodesk.Revit.DB
         public DisplayUnitType DisplayUnits { get; internal set; }
     }
 
-    public enum UnitType { UT_Length, UT_Area, UT_Volume, UT_Angle }
+    public enum UnitType { UT_Length, UT_Area }
 
-    public enum DisplayUnitType { DUT_UNDEFINED, DUT_MILLIMETERS, DUT_CENTIMETERS, DUT_METERS, DUT_DECIMAL_FEET, DUT_DECIMAL_DEGREES }
+    public enum DisplayUnitType { DUT_UNDEFINED, DUT_MILLIMETERS, DUT_METERS, DUT_DECIMAL_FEET }
 }

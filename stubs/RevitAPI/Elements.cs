@@ -19,7 +19,7 @@ namespace Autodesk.Revit.DB
         public ViewFamily ViewFamily { get; internal set; }
     }
 
-    public enum ViewFamily { ThreeDimensional, FloorPlan, CeilingPlan, Section, Elevation }
+    public enum ViewFamily { ThreeDimensional, FloorPlan, CeilingPlan }
 
     public enum ViewPlanType { FloorPlan, CeilingPlan }
 
