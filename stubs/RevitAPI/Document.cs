@@ -170,15 +170,17 @@ namespace Autodesk.Revit.DB
         /// <summary>Loads this family document into the target, unless the target has the family already.</summary>
         public Family LoadFamily(Document target)
         {
-            Family family = target.Elements.OfType<Family>().FirstOrDefault(f => f.Name == Title);
+            Family family = target.FamilyNamed(Title);
             if (family == null)
                 target.Load(this, null, out family);
             return family;
         }
 
+        Family FamilyNamed(string name) => Elements.OfType<Family>().FirstOrDefault(f => f.Name == name);
+
         bool Load(Document source, IFamilyLoadOptions options, out Family family)
         {
-            family = Elements.OfType<Family>().FirstOrDefault(f => f.Name == source.Title);
+            family = FamilyNamed(source.Title);
             bool overwrite = true;
             if (family != null)
             {
