@@ -35,6 +35,7 @@ namespace RevitUtils
                 catch (Exception e)
                 { }
             }
+            dFamily.Close(false);
             return family;
         }
 
@@ -211,13 +212,12 @@ namespace RevitUtils
 
         #region 获取参数集
         /// <summary>
-        /// ElementId values are turned into names through the active document, not through the
-        /// document that owns the type.
+        /// ElementId values are turned into names through the document that owns the type.
         /// </summary>
         public static ParaSet GetParametersFromFamilySymbol(FamilySymbol fs)
         {
             ParaSet paraSet = new ParaSet();
-            Document doc = RevitDoc;
+            Document doc = fs.Document;
             
             foreach (Parameter param in fs.ParametersMap)
             {
@@ -357,6 +357,7 @@ namespace RevitUtils
             }
             ShowMessageBox(str);
             Family f = fDoc.OwnerFamily;
+            fDoc.Close(false);
         }
 
         /// <summary>

@@ -17,12 +17,16 @@ namespace RevitUtils
         }
         public void OpenDocument()
         {
-            // Opening runs through DoTransaction, so a failure is shown in a dialog and
-            // FamilyDocument stays unchanged.
-            RevitTools.DoTransaction(() => 
+            // Revit opens no document inside a transaction, so this runs outside one. A failure is
+            // shown in a dialog and FamilyDocument stays unchanged.
+            try
             {
                 FamilyDocument = RevitTools.RevitApp.OpenDocumentFile(FamilyRfaFile);
-            });
+            }
+            catch (Exception e)
+            {
+                RevitTools.ShowMessageBox(e.Message, "Error");
+            }
         }
         public void CloseDocument()
         {
@@ -35,10 +39,17 @@ namespace RevitUtils
                         // Passing false closes the document without saving it.
                         FamilyDocument.Close(false);
                     });
-                RevitTools.DoTransaction(CLOSE_DOCUMENT_UACTION);
-                // The document is cleared even if closing failed, because DoTransaction catches
-                // the error.
-                FamilyDocument = null;
+                // Revit closes no document inside a transaction, so this runs outside one. The
+                // document is cleared only once it is closed; a failure is shown in a dialog.
+                try
+                {
+                    CLOSE_DOCUMENT_UACTION.Invoke();
+                    FamilyDocument = null;
+                }
+                catch (Exception e)
+                {
+                    RevitTools.ShowMessageBox(e.Message, "Error");
+                }
             }
         }
 

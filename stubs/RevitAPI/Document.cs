@@ -151,6 +151,7 @@ namespace Autodesk.Revit.DB
 
         public bool Close(bool saveModified)
         {
+            Transaction.CheckNoneStarted();
             IsValidObject = false;
             return true;
         }
@@ -221,6 +222,7 @@ namespace Autodesk.Revit.DB
 
     public class Transaction : IDisposable
     {
+        static int started;
         readonly Document document;
         List<Element> snapshot;
 
@@ -234,6 +236,7 @@ namespace Autodesk.Revit.DB
             if (document.Started != null)
                 throw new InvalidOperationException("The document has a started transaction already.");
             document.Started = this;
+            started++;
             snapshot = document.Elements.ToList();
         }
 
@@ -251,6 +254,14 @@ namespace Autodesk.Revit.DB
             if (document.Started != this)
                 throw new InvalidOperationException("The transaction is not started.");
             document.Started = null;
+            started--;
+        }
+
+        /// <summary>As in Revit, no document is opened or closed while a transaction of any document is started.</summary>
+        internal static void CheckNoneStarted()
+        {
+            if (started > 0)
+                throw new InvalidOperationException("A transaction is started, so no document can be opened or closed.");
         }
 
         public void Dispose()

@@ -168,7 +168,17 @@ namespace Autodesk.Revit.ApplicationServices
         }
 
         public string VersionNumber { get; }
-        public Document OpenDocumentFile(string path) => new Document(path);
+
+        /// <summary>The documents opened and not closed yet.</summary>
+        public IEnumerable<Document> Documents => documents.Where(d => d.IsValidObject);
+        readonly List<Document> documents = new List<Document>();
+
+        public Document OpenDocumentFile(string path)
+        {
+            Transaction.CheckNoneStarted();
+            documents.Add(new Document(path));
+            return documents.Last();
+        }
     }
 }
 

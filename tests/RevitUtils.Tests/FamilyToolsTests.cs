@@ -20,6 +20,7 @@ public class FamilyToolsTests : RevitFixture
         Assert.Equal(3, door.GetFamilySymbolIds().Count);
         Assert.Equal("Window", FamilyTools.LoadFamilyFromRfaFile(Write("Window.rfa", Door)).Name);
         Assert.Null(FamilyTools.LoadFamilyFromRfaFile(Write("Other.rvt", Project)));
+        Assert.Same(project, Assert.Single(RevitTools.RevitApp.Documents));
         Document table = RevitTools.RevitApp.OpenDocumentFile(Write("Table.rfa", Door));
         Assert.Equal("Table", FamilyTools.LoadFamily(table, project).Name);
     }
@@ -68,6 +69,8 @@ public class FamilyToolsTests : RevitFixture
         family.OpenDocument();
         Document document = family.FamilyDocument;
         Assert.True(family.IsOpenedDocument && document.IsFamilyDocument);
+        RevitTools.DoTransaction(family.CloseDocument);
+        Assert.Same(document, family.FamilyDocument);
         family.CloseDocument();
         Assert.False(family.IsOpenedDocument || document.IsValidObject);
 
@@ -100,6 +103,11 @@ public class FamilyToolsTests : RevitFixture
             set.List.Select(p => p.Group + " " + p.Key + " " + p.Value));
         set = FamilyTools.GetParametersFromFamilySymbol(FamilyTools.GetFamilySymbolFromFamily("1000 x 2100", door));
         Assert.Equal(new[] { "1000", null, null, null, null }, set.List.Select(p => p.Value));
+
+        Document cabinet = RevitTools.RevitApp.OpenDocumentFile(Write("Cabinet.rfa", "Autodesk Revit 2019"));
+        Change(cabinet, () => cabinet.LoadFamily(Write("Door.rfa", Door)));
+        set = FamilyTools.GetParametersFromFamilySymbol(FamilyTools.GetFamilySymbolFromFamilyDocument(cabinet)[0]);
+        Assert.Equal("Oak", set.List.Single(p => p.Key == "Finish").Value);
     }
 
     [Fact]
