@@ -30,20 +30,14 @@ namespace RevitUtils
         }
         public void CloseDocument()
         {
-            Action CLOSE_DOCUMENT_UACTION = null;
             if (IsOpenedDocument)
             {
-                if (CLOSE_DOCUMENT_UACTION == null)
-                    CLOSE_DOCUMENT_UACTION = new Action(() =>
-                    {
-                        // Passing false closes the document without saving it.
-                        FamilyDocument.Close(false);
-                    });
                 // Revit closes no document inside a transaction, so this runs outside one. The
                 // document is cleared only once it is closed; a failure is shown in a dialog.
                 try
                 {
-                    CLOSE_DOCUMENT_UACTION.Invoke();
+                    // Passing false closes the document without saving it.
+                    FamilyDocument.Close(false);
                     FamilyDocument = null;
                 }
                 catch (Exception e)
