@@ -120,15 +120,11 @@ namespace RevitUtils
         public static bool GetLoadedFamilyByRfaFile(string rfaFile, out Family loadedFamily)
         {
             string rfaName = Path.GetFileNameWithoutExtension(rfaFile).Trim().ToUpper();
-            List<string> cc = new List<string>();
             FilteredElementCollector collector = new FilteredElementCollector(RevitDoc);
             collector.OfClass(typeof(Autodesk.Revit.DB.Family));
             FilteredElementIterator iter = collector.GetElementIterator();
-            int i = 0;
             while (iter.MoveNext())
             {
-                i++;
-                cc.Add(iter.Current.Name);
                 if (iter.Current.Name.Trim().ToUpper() == rfaName)
                 {
                     loadedFamily = iter.Current as Family;
@@ -356,7 +352,6 @@ namespace RevitUtils
                 }
             }
             ShowMessageBox(str);
-            Family f = fDoc.OwnerFamily;
             fDoc.Close(false);
         }
 
