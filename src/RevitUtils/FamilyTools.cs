@@ -59,11 +59,11 @@ namespace RevitUtils
             AppResult result = AppResult.Succeeded;
             // VersionNumber is a year string such as "2019" and is compared as a number with the
             // year read from the file.
-            int centalVersion = int.Parse(RevitUIApp.Application.VersionNumber);
+            int revitVersion = int.Parse(RevitUIApp.Application.VersionNumber);
             // GetVersion returns 0 when the file can't be read, so such files pass this check and
             // loading is still attempted.
             int familyVersion = GetVersion(rfaFile);
-            bool canOpen = familyVersion <= centalVersion;
+            bool canOpen = familyVersion <= revitVersion;
             if (!canOpen)
             {
                 result = AppResult.Cancelled;
@@ -153,8 +153,8 @@ namespace RevitUtils
                 }
                 else
                 {
-                    UnloadedFamily unloadded = new UnloadedFamily(rfaFile);
-                    myFamilies.Add(unloadded);
+                    UnloadedFamily unloaded = new UnloadedFamily(rfaFile);
+                    myFamilies.Add(unloaded);
                 }
             }
             return myFamilies;
@@ -186,9 +186,9 @@ namespace RevitUtils
         /// </summary>
         public static List<MyViewData> GetViewsFromFamilyDocument(Document familyDoc, out IEnumerable<View> views)
         {
-            IEnumerable<View> views1 = new FilteredElementCollector(familyDoc).OfClass(typeof(View)).Cast<View>().Where(v => v.CanBePrinted);
+            IEnumerable<View> printableViews = new FilteredElementCollector(familyDoc).OfClass(typeof(View)).Cast<View>().Where(v => v.CanBePrinted);
             List<MyViewData> viewDatas = new List<MyViewData>();
-            foreach (View view in views1)
+            foreach (View view in printableViews)
             {
                 viewDatas.Add(new MyViewData
                 {
@@ -196,13 +196,13 @@ namespace RevitUtils
                     Value = view
                 });
             }
-            views = views1;
+            views = printableViews;
             return viewDatas;
         }
         public static List<FamilySymbol> GetFamilySymbolFromFamilyDocument(Document familyDoc)
         {
-            IEnumerable<FamilySymbol> views = new FilteredElementCollector(familyDoc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>();
-            return views.ToList();
+            IEnumerable<FamilySymbol> symbols = new FilteredElementCollector(familyDoc).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>();
+            return symbols.ToList();
         }
         #endregion
 
@@ -217,7 +217,7 @@ namespace RevitUtils
             
             foreach (Parameter param in fs.ParametersMap)
             {
-                ParaSet.KeyValuePair dic = new ParaSet.KeyValuePair()
+                ParaSet.KeyValuePair pair = new ParaSet.KeyValuePair()
                 {
                      Key = param.Definition.Name,
                      Group = param.Definition.ParameterGroup.ToString()
@@ -229,19 +229,19 @@ namespace RevitUtils
                     case StorageType.None:
                     case StorageType.Integer:
                     case StorageType.Double:
-                        dic.Value = param.AsValueString();
+                        pair.Value = param.AsValueString();
                         break;
                     case StorageType.ElementId:
                         string id = param.AsElementId().IntegerValue.ToString();
                         // -1 is the invalid element id. In that case Value stays unset.
                         if (id != "-1")
-                            dic.Value = doc.GetElement(new ElementId(int.Parse(id))).Name;
+                            pair.Value = doc.GetElement(new ElementId(int.Parse(id))).Name;
                         break;
                     case StorageType.String:
-                        dic.Value = param.AsString();
+                        pair.Value = param.AsString();
                         break;
                 }
-                paraSet.List.Add(dic);
+                paraSet.List.Add(pair);
             }
             return paraSet;
         }
@@ -403,11 +403,11 @@ namespace RevitUtils
                                     str = document.GetElement(id).Name;
                                 break;
                             case StorageType.Integer:
-                                int? iid = ft.AsInteger(fp);
+                                int? value = ft.AsInteger(fp);
                                 // int.MinValue stands for "no value" and becomes an empty cell, so
                                 // a stored value of int.MinValue would also show as empty.
-                                int intId = iid.HasValue ? iid.Value : int.MinValue;
-                                str = intId == int.MinValue ? string.Empty : intId.ToString();
+                                int intValue = value.HasValue ? value.Value : int.MinValue;
+                                str = intValue == int.MinValue ? string.Empty : intValue.ToString();
                                 break;
                             case StorageType.None:
                                 str = ft.AsValueString(fp);
@@ -441,11 +441,11 @@ namespace RevitUtils
         {
             try
             {
-                var doc = BasicFileInfo.Extract(file);
-                string vername = doc.SavedInVersion;
-                var a = vername.Split(' ');
-                var v = a[2];
-                return Convert.ToInt32(v);
+                var info = BasicFileInfo.Extract(file);
+                string vername = info.SavedInVersion;
+                var words = vername.Split(' ');
+                var year = words[2];
+                return Convert.ToInt32(year);
             }
             catch (Exception e)
             {
