@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using RvtApp = Autodesk.Revit.ApplicationServices.Application;
-using ErrorName = Autodesk.Revit.UI.Result;
 
 namespace RevitUtils
 {
